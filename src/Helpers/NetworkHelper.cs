@@ -1,0 +1,40 @@
+using Plugin.DownloadManager;
+using Plugin.DownloadManager.Abstractions;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace GesDocumentXamarin.Helpers
+{
+    public static class NetworkHelper
+    {
+        /// <summary>
+        /// Returns true only for status 200 exactly; any other status, including other 2xx codes,
+        /// or any exception such as an invalid url or network failure yields false.
+        /// </summary>
+        public static async Task<bool> CheckOKResponseAsync(string url)
+        {
+            try
+            {
+                var httpClient = new HttpClient();
+
+                var response = await httpClient.GetAsync(url);
+
+                return ((int)response.StatusCode) == 200;
+            }
+            catch 
+            {
+                return false;
+            }
+        }
+
+        public static void DownloadFile(string siteURL)
+        {
+            var manager = CrossDownloadManager.Current;
+
+            var file = manager.CreateDownloadFile(siteURL);
+
+            manager.Start(file, true);
+        }
+    }
+}
