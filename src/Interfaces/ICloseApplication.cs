@@ -1,0 +1,7 @@
+namespace GesDocumentXamarin.Interfaces
+{
+    public interface ICloseApplication
+    {
+        void Close();
+    }
+}

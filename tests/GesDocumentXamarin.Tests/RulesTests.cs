@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using GesDocumentXamarin.Cryptography;
+using GesDocumentXamarin.Helpers;
+using GesDocumentXamarin.Models;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GesDocumentXamarin.Tests
+{
+    public class RulesTests
+    {
+        public const string CryptoKey = "[240,237,179,117,49,119,63,160,61,49,214,41,147,232,203,109,219,145,212,37,44,204,57,148,157,139,162,18,146,181,7,16]";
+
+        public RulesTests()
+        {
+            // A fresh phone: the stand-ins keep their files under XDG_DATA_HOME.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
+        }
+
+        [Fact]
+        public void DecryptReadsAesCbcUnderAZeroIvAndThrowsOnMalformedInput()
+        {
+            using var aes = Aes.Create();
+            aes.Key = Newtonsoft.Json.JsonConvert.DeserializeObject<byte[]>(CryptoKey);
+            var cipher = Convert.ToBase64String(aes.EncryptCbc(Encoding.UTF8.GetBytes("token-1"), new byte[16]));
+
+            Assert.Equal("token-1", CryptographyHelper.Decrypt(cipher, CryptoKey));
+            Assert.Throws<FormatException>(() => CryptographyHelper.Decrypt("not base64!", CryptoKey));
+            Assert.ThrowsAny<CryptographicException>(() => CryptographyHelper.Decrypt(Convert.ToBase64String(new byte[16]), CryptoKey));
+        }
+
+        [Fact]
+        public void SetTokensKeepsTheStoredTokenWhereAFieldIsEmptyAndClearSettingsEmptiesBoth()
+        {
+            SettingsHelper.SetTokens(new CredentialsModel { authToken = "auth", refreshToken = "refresh" });
+            SettingsHelper.SetTokens(new CredentialsModel { authToken = "auth2", refreshToken = "" });
+            Assert.Equal("auth2", SettingsHelper.AuthorizationToken);
+            Assert.Equal("refresh", SettingsHelper.RefreshSessionToken);
+
+            SettingsHelper.ClearSettings();
+            Assert.Equal("", SettingsHelper.AuthorizationToken);
+            Assert.Equal("", SettingsHelper.RefreshSessionToken);
+        }
+    }
+}
