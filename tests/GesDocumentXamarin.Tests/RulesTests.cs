@@ -11,15 +11,9 @@ using Xunit;
 
 namespace GesDocumentXamarin.Tests
 {
-    public class RulesTests
+    public class RulesTests : FreshPhone
     {
         public const string CryptoKey = "[240,237,179,117,49,119,63,160,61,49,214,41,147,232,203,109,219,145,212,37,44,204,57,148,157,139,162,18,146,181,7,16]";
-
-        public RulesTests()
-        {
-            // A fresh phone: the stand-ins keep their files under XDG_DATA_HOME.
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
-        }
 
         [Fact]
         public void DecryptReadsAesCbcUnderAZeroIvAndThrowsOnMalformedInput()
