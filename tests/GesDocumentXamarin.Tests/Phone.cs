@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net.Http;
 using System.Text;
+using System.Threading;
 
 namespace GesDocumentXamarin.Tests
 {
@@ -65,6 +67,37 @@ namespace GesDocumentXamarin.Tests
         public void Dispose()
         {
             process.StandardInput.Close();
+            process.WaitForExit();
+        }
+    }
+
+    /// <summary>
+    /// The server stand-in on localhost:5080, started and waited for; disposing stops it.
+    /// </summary>
+    public sealed class Server : IDisposable
+    {
+        readonly Process process = Process.Start(new ProcessStartInfo("dotnet", "AuthServer.dll") { WorkingDirectory = AppContext.BaseDirectory });
+
+        public Server()
+        {
+            using var client = new HttpClient();
+            for (var tries = 0; tries < 100; tries++, Thread.Sleep(100))
+            {
+                try
+                {
+                    if (client.GetAsync("http://localhost:5080/check").Result.IsSuccessStatusCode)
+                        return;
+                }
+                catch (AggregateException)
+                {
+                }
+            }
+            throw new TimeoutException("The server did not start.");
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
             process.WaitForExit();
         }
     }

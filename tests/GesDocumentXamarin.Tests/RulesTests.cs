@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using GesDocumentXamarin.Cryptography;
@@ -38,6 +39,32 @@ namespace GesDocumentXamarin.Tests
             SettingsHelper.ClearSettings();
             Assert.Equal("", SettingsHelper.AuthorizationToken);
             Assert.Equal("", SettingsHelper.RefreshSessionToken);
+        }
+
+        [Fact]
+        public void GeneralSettingsAreEmptyUntilWrittenThenKept()
+        {
+            Assert.Equal("", Settings.GeneralSettings);
+            Settings.GeneralSettings = "general";
+            Assert.Equal("general", Settings.GeneralSettings);
+        }
+
+        [Fact]
+        public void DownloadFileSavesTheFileIntoTheDownloadsFolder()
+        {
+            using var listener = new HttpListener();
+            listener.Prefixes.Add("http://localhost:5081/");
+            listener.Start();
+            listener.GetContextAsync().ContinueWith(request =>
+            {
+                request.Result.Response.OutputStream.Write(Encoding.UTF8.GetBytes("report"));
+                request.Result.Response.Close();
+            });
+
+            NetworkHelper.DownloadFile("http://localhost:5081/files/report.pdf");
+
+            var saved = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "GesDocumentXamarin", "Downloads", "report.pdf");
+            Assert.Equal("report", File.ReadAllText(saved));
         }
     }
 }
