@@ -127,12 +127,14 @@ namespace GesDocumentXamarin.Views
         }
 
         /// <summary>
-        /// HasSucceeded is not consulted. A failed refresh passes its empty tokens on to the main
-        /// page.
+        /// A failed refresh clears the stored data and returns to login, as a logout does.
         /// </summary>
         private static void OnGotResult(RefreshmentResult e)
         {
-            NavigationStackHelper.SaveSettingsAndGoToMainPage(e.AuthToken, e.RefreshToken);
+            if (e.HasSucceeded)
+                NavigationStackHelper.SaveSettingsAndGoToMainPage(e.AuthToken, e.RefreshToken);
+            else
+                NavigationStackHelper.ClearSettingsAndGoToLogin(false, string.Empty);
 
         }
 

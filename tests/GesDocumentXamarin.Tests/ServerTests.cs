@@ -81,6 +81,11 @@ namespace GesDocumentXamarin.Tests
             var again = phone.Do("go http://localhost:5080/Authentication/Login?returnUrl=x");
             Assert.Contains(Portal, again);
             Assert.NotEqual(refreshed, again);
+
+            // A refresh token that the server no longer knows: the refused refresh returns to sign-in.
+            SettingsHelper.SetTokens(new CredentialsModel { refreshToken = "ended" });
+            Assert.StartsWith("[Login]", phone.Do("go http://localhost:5080/Account/logout"));
+            Assert.Equal("", SettingsHelper.RefreshSessionToken);
         }
 
         [Fact]
