@@ -124,8 +124,8 @@ namespace GesDocumentXamarin.Views
 
         private bool enableSend()
         {
-            // Only compares against the empty string, so spaces alone count as filled.
-            if (emailEntry.Text != "" && usernameEntry.Text != "" && companyEntry.Text != "")
+            // Null or empty fields block sending; text made only of whitespace passes.
+            if (!string.IsNullOrEmpty(emailEntry.Text) && !string.IsNullOrEmpty(usernameEntry.Text) && !string.IsNullOrEmpty(companyEntry.Text))
                 return true;
             else
                 return false;
