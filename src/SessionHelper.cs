@@ -76,8 +76,8 @@ namespace GesDocumentXamarin
                 var client = new HttpClient();
                 string url = Application.Current.Resources["passwordRecoverUrl"].ToString();
                 // The resource URL must hold placeholders {0} company code, {1} user name and {2}
-                // email; the values are inserted as given.
-                string totalUrl = String.Format(url, companyCode, username, email);
+                // email; the values are escaped for the query string.
+                string totalUrl = String.Format(url, Uri.EscapeDataString(companyCode), Uri.EscapeDataString(username), Uri.EscapeDataString(email));
 
                 // The status code is not checked, so the body is parsed whatever the response.
                 var response = await client.GetAsync(totalUrl);

@@ -122,9 +122,11 @@ namespace GesDocumentXamarin.Tests
 
             phone.Do("type emailEntry other@acme.test");
             Assert.Contains("  errorMessageLabel: No user of that company has that e-mail.", phone.Do("tap btnLogin"));
-            phone.Do("type emailEntry ana@acme.test");
+            // An e-mail with a character that a query string reserves reaches the server as typed.
+            phone.Do("type usernameEntry marta");
+            phone.Do("type emailEntry marta+acme@acme.test");
             var screen = phone.Do("tap btnLogin");
-            Assert.Contains("  passwordRestoredLayout\n  successMessageLabel: The steps to restore your password have been sent to ana@acme.test.", screen);
+            Assert.Contains("  passwordRestoredLayout\n  successMessageLabel: The steps to restore your password have been sent to marta+acme@acme.test.", screen);
             Assert.DoesNotContain("restoreDataStackLayout", screen);
         }
     }
