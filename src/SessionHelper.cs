@@ -73,7 +73,8 @@ namespace GesDocumentXamarin
         /// </summary>
         public static async Task<JObject> ResetPassword(string companyCode,string username,string email)
         {
-                var client = new HttpClient();
+            using (var client = new HttpClient())
+            {
                 string url = Application.Current.Resources["passwordRecoverUrl"].ToString();
                 // The resource URL must hold placeholders {0} company code, {1} user name and {2}
                 // email; the values are escaped for the query string.
@@ -85,6 +86,7 @@ namespace GesDocumentXamarin
                 var result = await response.Content.ReadAsStringAsync();
 
                 return JObject.Parse(result);
+            }
         }
         /// <summary>
         /// Failures return HasSucceeded false. MainPage sends the user to login whatever this

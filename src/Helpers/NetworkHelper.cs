@@ -16,11 +16,9 @@ namespace GesDocumentXamarin.Helpers
         {
             try
             {
-                var httpClient = new HttpClient();
-
-                var response = await httpClient.GetAsync(url);
-
-                return ((int)response.StatusCode) == 200;
+                using (var httpClient = new HttpClient())
+                using (var response = await httpClient.GetAsync(url))
+                    return ((int)response.StatusCode) == 200;
             }
             catch 
             {
