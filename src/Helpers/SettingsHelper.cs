@@ -6,7 +6,7 @@ namespace GesDocumentXamarin.Helpers
 {
     /// <summary>
     /// Values live in SecureStorage, not in AppSettings. Getters block on the async read and map a
-    /// missing key to an empty string.
+    /// missing key to an empty string; setters block on the async write.
     /// </summary>
     public static class SettingsHelper
     {
@@ -42,8 +42,8 @@ namespace GesDocumentXamarin.Helpers
             }
             set
             {
-                // The write is started but not awaited.
-                SecureStorage.SetAsync(UserNameKey, value);
+                // Blocks until the write is done, so a read that follows finds the value.
+                SecureStorage.SetAsync(UserNameKey, value).Wait();
             }
         }
 
@@ -55,7 +55,7 @@ namespace GesDocumentXamarin.Helpers
             }
             set
             {
-                SecureStorage.SetAsync(PasswordKey, value);
+                SecureStorage.SetAsync(PasswordKey, value).Wait();
             }
         }
 
@@ -67,7 +67,7 @@ namespace GesDocumentXamarin.Helpers
             }
             set
             {
-                SecureStorage.SetAsync(RefreshSessionTokenKey, value);
+                SecureStorage.SetAsync(RefreshSessionTokenKey, value).Wait();
             }
         }
 
@@ -79,7 +79,7 @@ namespace GesDocumentXamarin.Helpers
             }
             set
             {
-                SecureStorage.SetAsync(AuthorizationTokenKey, value);
+                SecureStorage.SetAsync(AuthorizationTokenKey, value).Wait();
             }
         }
 

@@ -1,7 +1,7 @@
 // Stands in for the two Xamarin.Essentials classes that the app uses, whose served package only
 // throws off a phone. SecureStorage keeps each value in a file of its own in the phone's data
-// folder; its tasks are complete when returned, as SettingsHelper blocks on reads and does not
-// await writes. VersionTracking.IsFirstLaunchEver is true until the app has been started once on
+// folder; its tasks are complete when returned, as SettingsHelper blocks on reads and writes.
+// VersionTracking.IsFirstLaunchEver is true until the app has been started once on
 // this phone, which a marker file records.
 using System;
 using System.IO;
