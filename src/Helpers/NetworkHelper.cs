@@ -1,5 +1,6 @@
 using Plugin.DownloadManager;
 using Plugin.DownloadManager.Abstractions;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -18,7 +19,7 @@ namespace GesDocumentXamarin.Helpers
             {
                 using (var httpClient = new HttpClient())
                 using (var response = await httpClient.GetAsync(url))
-                    return ((int)response.StatusCode) == 200;
+                    return response.StatusCode == HttpStatusCode.OK;
             }
             catch 
             {
