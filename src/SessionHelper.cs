@@ -4,7 +4,6 @@ using GesDocumentXamarin.AuthenticationServiceReference;
 using GesDocumentXamarin.Services;
 using Xamarin.Forms;
 using System.Threading.Tasks;
-using System.ServiceModel;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 
@@ -20,7 +19,6 @@ namespace GesDocumentXamarin
         {
             try
             {
-                new BasicHttpBinding(BasicHttpSecurityMode.Transport);
 				var service = new WcfServiceWrapper(new AuthenticationServiceClient());
 				var authenticationRequest = new AuthenticationRequest
 				{
@@ -35,8 +33,7 @@ namespace GesDocumentXamarin
                         }
                     }
                 };
-                var auth = await service.AuthenticateAsync(authenticationRequest);
-                return auth;
+                return await service.AuthenticateAsync(authenticationRequest);
             }
             catch
             {
@@ -51,16 +48,13 @@ namespace GesDocumentXamarin
         {
             try
             {
-                new BasicHttpBinding(BasicHttpSecurityMode.Transport);
 				var service = new WcfServiceWrapper(new AuthenticationServiceClient());
 				var refreshRequest = new RefreshmentRequest
 				{
 					Origin = Application.Current.Resources["origin"].ToString(),
 					Token = refreshToken
 				};
-				var refresh = await service.RefreshAsync(refreshRequest);
-                
-                return refresh;
+				return await service.RefreshAsync(refreshRequest);
             }
             catch
             {
@@ -96,17 +90,13 @@ namespace GesDocumentXamarin
         {
             try
             {
-                new BasicHttpBinding(BasicHttpSecurityMode.Transport);
-               
 				var service = new WcfServiceWrapper(new AuthenticationServiceClient());
 				var logoutRequest = new LogoutRequest
 				{
 					Origin = Application.Current.Resources["origin"].ToString(),
 					Token = refreshToken
 				};
-				var logout = await service.LogoutAsync(logoutRequest);
-                
-                return logout;
+				return await service.LogoutAsync(logoutRequest);
             }
             catch
             {
