@@ -13,11 +13,11 @@ namespace GesDocumentXamarin.Cryptography
         /// </summary>
         public static string Decrypt(string s, string key)
         {
-            var publicKey = CreateCryptoKey(JsonConvert.DeserializeObject<byte[]>(key));
+            var symmetricKey = CreateCryptoKey(JsonConvert.DeserializeObject<byte[]>(key));
 
-            var base64string = Convert.FromBase64String(s);
+            var cipherBytes = Convert.FromBase64String(s);
 
-            var clearBytes = WinRTCrypto.CryptographicEngine.Decrypt(publicKey, base64string, null);
+            var clearBytes = WinRTCrypto.CryptographicEngine.Decrypt(symmetricKey, cipherBytes, null);
 
             return Encoding.UTF8.GetString(clearBytes, 0, clearBytes.Length);
 

@@ -9,6 +9,6 @@ namespace GesDocumentXamarin.Interfaces
 
         Task<RefreshmentResult> RefreshAsync(RefreshmentRequest refreshReq);
 
-        Task<LogoutResult> LogoutAsync(LogoutRequest refreshReq);
+        Task<LogoutResult> LogoutAsync(LogoutRequest logoutReq);
     }
 }

@@ -43,13 +43,13 @@ namespace GesDocumentXamarin.Services
                 null);
         }
 
-        public async Task<LogoutResult> LogoutAsync(LogoutRequest refreshReq)
+        public async Task<LogoutResult> LogoutAsync(LogoutRequest logoutReq)
         {
-            // Same conversion again; the parameter is a LogoutRequest despite its name.
+            // Same conversion again, for the logout call.
             return await Task.Factory.FromAsync(
                 _wcfService.BeginLogout,
                 _wcfService.EndLogout,
-                refreshReq,
+                logoutReq,
                 null);
         }
     }
